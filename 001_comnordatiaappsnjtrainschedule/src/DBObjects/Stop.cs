@@ -1,0 +1,16 @@
+namespace com.nordatia.apps.njtrainschedule.DBObjects
+{
+	public class Stop
+	{
+		[SQLite.PrimaryKey]
+		public int Id { get; set; }
+
+		public string Name { get; set; }
+
+		public float Latitude { get; set; }
+
+		public float Longitude { get; set; }
+
+		public int ZoneId { get; set; }
+	}
+}

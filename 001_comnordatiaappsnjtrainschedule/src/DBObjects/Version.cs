@@ -1,0 +1,8 @@
+namespace com.nordatia.apps.njtrainschedule.DBObjects
+{
+	public class Version
+	{
+		[SQLite.PrimaryKey]
+		public int Id { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace com.nordatia.apps.njtrainschedule.Json
+{
+	public class Lookup
+	{
+		public IEnumerable<ServerResult>  SearchResults { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+/*
+ * Database engines that a data layer can target.
+ */
+namespace SYVERIO.Util.Data
+{
+	public enum DBType {
+		SQLite,
+		SQLServer,
+		MySQL
+	}
+}

@@ -1,0 +1,7 @@
+namespace SYVERIO.Util
+{
+    public enum DeviceType
+    {
+        Android
+    }
+}

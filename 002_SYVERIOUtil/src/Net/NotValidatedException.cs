@@ -1,0 +1,11 @@
+using System;
+
+namespace SYVERIO.Util.Net
+{
+	public class NotValidatedException : Exception
+	{
+		public NotValidatedException()
+		{
+		}
+	}
+}
