@@ -1,7 +1,12 @@
+/*
+ * Device platforms with fixed integer codes, starting at 1.
+ */
 namespace SYVERIO.Util
 {
-    public enum DeviceType
-    {
-        Android
-    }
+	public enum DeviceType : int {
+		iPhone = 1,
+		iPad = 2,
+		Android = 3,
+		WindowsPhone = 4
+	}
 }

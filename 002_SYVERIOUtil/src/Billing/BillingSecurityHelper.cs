@@ -95,7 +95,7 @@ namespace SYVERIO.Util.Billing {
                         developerPayload = item["developerPayload"].ToString();
                     } catch {
                     }
-                    if (state == PurchaseState.PURCHASED && !isVerifyOKSignature) {
+                    if (state == PurchaseState.Purchased && !isVerifyOKSignature) {
                         Log.Log.Error("Purchase State without Verification Signature. Ignoring.");
                     } else {
                         Log.Log.Debug("Adding Verified Purchase {0} {1}", productId, state.ToString());

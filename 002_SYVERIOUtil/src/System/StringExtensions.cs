@@ -14,7 +14,7 @@ namespace System
     {
         static readonly DateTime EPOCH = new DateTime (1970,1,1,0,0,0,DateTimeKind.Utc);
 
-        public static DateTime FromEpoch (long ms)
+        public static DateTime FromEpoch (this long ms)
         {
             return EPOCH.AddMilliseconds (ms).ToLocalTime();
         }
