@@ -26,7 +26,7 @@ namespace SYVERIO.Util.Data
         static object ParseDefault(JsonPrimitive json)
         {
             string result = json.ToString();
-            if (RemoveSurroundingQuotes && result.Length > 2 && result[0] == '"' && result[result.Length-1] == '"')
+            if (RemoveSurroundingQuotes && result.Length >= 2 && result[0] == '"' && result[result.Length-1] == '"')
             {
                 result = result.Substring(1, result.Length - 2);
             }
@@ -44,7 +44,7 @@ namespace SYVERIO.Util.Data
                         if (arrayItem is JsonPrimitive)
                             jsonList.Add(ParseDefault((JsonPrimitive)arrayItem));
                         else
-                            jsonList.Add(ParseObject((JsonObject)arrayItem));
+                            jsonList.Add(Parse(arrayItem));
                     }
 
                     return jsonList;
