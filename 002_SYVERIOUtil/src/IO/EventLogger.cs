@@ -14,7 +14,7 @@ namespace SYVERIO.Util.IO
             Zees = 2
         }
                 
-        static readonly string EV_URL = "http://push.eventhost.example/c/ev/l.php";
+        static readonly string EV_URL = (System.Environment.GetEnvironmentVariable ("SYVERIO_EVENT_SERVER") ?? "http://push.eventhost.example") + "/c/ev/l.php";
 
         private EventLogger()
         {
