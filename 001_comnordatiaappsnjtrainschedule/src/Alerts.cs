@@ -32,7 +32,7 @@ namespace com.nordatia.apps.njtrainschedule
 	[Activity (Label = "NJ Train Schedule | Alerts", ScreenOrientation=ScreenOrientation.Portrait, Theme = "@style/NJTrainTheme")]			
 	public class Alerts : ActionBarActivity
 	{
-		private const string RAIL_FEED_URL = "https://www.njtransit.com/rss/RailAdvisories_feed.xml";
+		private static readonly string RAIL_FEED_URL = Common.ServerUrl("https://www.njtransit.com/rss/RailAdvisories_feed.xml");
 	    private List<Alert> _alerts;
 		
 		/// <summary>

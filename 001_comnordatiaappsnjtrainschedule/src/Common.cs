@@ -28,9 +28,9 @@ namespace com.nordatia.apps.njtrainschedule
 
 		public static readonly string AD_MOB_ID = "YOUR_ADMOB_ID";
 
-		private static readonly string URL_DB = "http://www.trainschedule.example/c/njtrain/phoneDB.php";
+		private static readonly string URL_DB = ServerUrl("http://www.trainschedule.example/c/njtrain/phoneDB.php");
 
-		private static readonly string URL_VERSION = "http://www.trainschedule.example/c/njtrain/version.php";
+		private static readonly string URL_VERSION = ServerUrl("http://www.trainschedule.example/c/njtrain/version.php");
 
 		public static readonly int ResultsFontSizeDefault = 13;
 
@@ -80,6 +80,14 @@ namespace com.nordatia.apps.njtrainschedule
 		#region Methods
 
 		public static bool DatabaseInitialized { get { return _dbInit; } }
+
+		public static string ServerUrl(string url)
+		{
+			string server = System.Environment.GetEnvironmentVariable("NJTRAIN_SERVER");
+			if (String.IsNullOrEmpty(server)) return url;
+
+			return server.TrimEnd('/') + url.Substring(url.IndexOf('/', url.IndexOf("://") + 3));
+		}
 
 		public static void SavePreferences()
 		{

@@ -14,7 +14,7 @@ using SYVERIO.Util.UI;
 
 namespace com.nordatia.apps.njtrainschedule
 {
-	[Activity(Label = "NJ Train Schedule", Theme = "@style/NJTrainTheme", ScreenOrientation = ScreenOrientation.Portrait)]
+	[Activity(Label = "NJ Train Schedule", MainLauncher = true, Theme = "@style/NJTrainTheme", ScreenOrientation = ScreenOrientation.Portrait)]
 	public class HomeScreen : ActionBarActivity
 	{
 		protected override void OnCreate(Bundle bundle)
@@ -26,6 +26,8 @@ namespace com.nordatia.apps.njtrainschedule
 			Common.Context = this;
 			
 			Common.LoadPreferences();
+
+			Common.InitializeDB();
 
 			SetContentView(Resource.Layout.Home);
 

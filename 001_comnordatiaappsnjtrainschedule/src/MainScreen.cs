@@ -20,8 +20,11 @@ using SYVERIO.Util.Data;
 using SYVERIO.Util.IO;
 using SYVERIO.Util.UI;
 using RDUtil.MonoDroid;
+using Animation = RDUtil.MonoDroid.Animation;
 
 using com.nordatia.apps.njtrainschedule.DBObjects;
+using Route = com.nordatia.apps.njtrainschedule.DBObjects.Route;
+using Stop = com.nordatia.apps.njtrainschedule.DBObjects.Stop;
 using com.nordatia.apps.njtrainschedule.UI;
 using Xamarin.Geolocation;
 using com.nordatia.apps.njtrainschedule.Json;
@@ -46,7 +49,7 @@ namespace com.nordatia.apps.njtrainschedule
 		private double _longitude = Double.MinValue;
 		
 		private bool _isShowingResults = false;
-		private static readonly string LOOKUP_URL = "http://www.trainlookup.example/c/njtrain/lookup.php?date={0:yyyyMMddHHmmss}&from={1}&to={2}&arriveBy={3}";
+		private static readonly string LOOKUP_URL = Common.ServerUrl("http://www.trainlookup.example/c/njtrain/lookup.php?date={0:yyyyMMddHHmmss}&from={1}&to={2}&arriveBy={3}");
 		
 		private bool _adLoaded = false;
 		
@@ -539,6 +542,7 @@ namespace com.nordatia.apps.njtrainschedule
 							_geolocator.GetPositionAsync(10000, _cancelGeo.Token).ContinueWith(HandlePositionReceived);
 						});
 					};
+					alert.Show();
 				}
 				else
 				{
@@ -658,6 +662,15 @@ namespace com.nordatia.apps.njtrainschedule
 					View closeButton = dialog.FindViewById(Resource.Id.dialog_no_result_close);
 					closeButton.Click += delegate(object sender, EventArgs e) {
 						DismissDialog((int)DialogType.DIALOG_NO_RESULT);
+					};
+					break;
+				case DialogType.DIALOG_SERVER_UNAVAILABLE:
+					dialog = new Dialog(this);
+					dialog.SetContentView(Resource.Layout.Dialog_ServerUnavailable);
+					dialog.SetTitle("Server Unavailable");
+					
+					dialog.FindViewById(Resource.Id.dialog_server_unavailable_close).Click += delegate(object sender, EventArgs e) {
+						DismissDialog((int)DialogType.DIALOG_SERVER_UNAVAILABLE);
 					};
 					break;
 				case DialogType.DIALOG_PROGRESS:

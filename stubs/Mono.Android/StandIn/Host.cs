@@ -21,7 +21,7 @@ namespace StandIn
 			set {
 				_dataDir = Path.GetFullPath (value);
 				System.Environment.SetEnvironmentVariable ("HOME", _dataDir);
-				foreach (var d in new[] { "shared_prefs", "databases", "sdcard" })
+				foreach (var d in new[] { "shared_prefs", "databases", "sdcard", "Documents" })
 					Directory.CreateDirectory (Path.Combine (_dataDir, d));
 			}
 		}

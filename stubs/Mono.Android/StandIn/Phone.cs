@@ -34,7 +34,7 @@ namespace StandIn
 			Current?.Dispose();
 			Gps.State = GpsState.None;
 			Host.NetworkOn = true;
-			Output.Clear();
+			StandIn.Output.Clear();
 			_ui = new UiThread(Crash);
 			Current = this;
 		}
