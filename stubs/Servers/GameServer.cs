@@ -32,14 +32,7 @@ namespace Servers
 		public GameServer Start()
 		{
 			_listener.Start();
-			Task.Run(async () => {
-				while (true)
-				{
-					TcpClient c;
-					try { c = await _listener.AcceptTcpClientAsync(); } catch { return; }
-					_ = Task.Run(() => Serve(c));
-				}
-			});
+			HttpServer.AcceptLoop(_listener, Serve);
 			return this;
 		}
 

@@ -33,18 +33,24 @@ namespace Servers
 		public HttpServer Start()
 		{
 			_listener.Start();
-			Task.Run(async () => {
-				while (true)
-				{
-					TcpClient c;
-					try { c = await _listener.AcceptTcpClientAsync(); } catch { return; }
-					_ = Task.Run(() => Serve(c));
-				}
-			});
+			HttpServer.AcceptLoop(_listener, Serve);
 			return this;
 		}
 
 		public void Stop() => _listener.Stop();
+
+		// Serves each connection of a started listener on a pool thread until the listener stops.
+		internal static void AcceptLoop(TcpListener listener, Action<TcpClient> serve)
+		{
+			Task.Run(async () => {
+				while (true)
+				{
+					TcpClient c;
+					try { c = await listener.AcceptTcpClientAsync(); } catch { return; }
+					_ = Task.Run(() => serve(c));
+				}
+			});
+		}
 
 		void Serve(TcpClient client)
 		{
