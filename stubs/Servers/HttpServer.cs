@@ -33,7 +33,7 @@ namespace Servers
 		public HttpServer Start()
 		{
 			_listener.Start();
-			HttpServer.AcceptLoop(_listener, Serve);
+			AcceptLoop(_listener, Serve);
 			return this;
 		}
 

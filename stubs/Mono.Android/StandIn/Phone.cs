@@ -256,14 +256,19 @@ namespace StandIn
 
 		static string IdName(View v) { return Res.NameOf(v.Id) ?? (v.Id > 0 ? "#" + v.Id : null); }
 
-		// Visible views in tree order; a ViewFlipper contributes only its displayed child.
+		// Visible views in tree order.
 		static IEnumerable<View> Visible(View v)
 		{
 			if (v == null || v.Visibility != ViewStates.Visible) yield break;
 			yield return v;
-			var children = v is ViewFlipper f ? new[] { f.CurrentView } : v is ViewGroup g ? g.Children.ToArray() : new View[0];
-			foreach (View c in children)
+			foreach (View c in Shown(v))
 				foreach (View x in Visible(c)) yield return x;
+		}
+
+		// The children on screen: a ViewFlipper's displayed child only.
+		static View[] Shown(View v)
+		{
+			return v is ViewFlipper f ? new[] { f.CurrentView } : v is ViewGroup g ? g.Children.ToArray() : new View[0];
 		}
 
 		// The top dialog first, then the activity: by id name, text, type name, then text prefix.
@@ -325,8 +330,7 @@ namespace StandIn
 				o.Add(indent + string.Join(" ", p));
 				indent += "  ";
 			}
-			var children = v is ViewFlipper f ? new[] { f.CurrentView } : v is ViewGroup g ? g.Children.ToArray() : new View[0];
-			foreach (View c2 in children) Print(c2, indent, o);
+			foreach (View c in Shown(v)) Print(c, indent, o);
 		}
 
 		public void Dispose()

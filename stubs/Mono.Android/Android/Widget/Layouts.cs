@@ -20,7 +20,7 @@ namespace Android.Widget
 		public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
-	public enum Orientation { Horizontal = 0, Vertical = 1 }
+	public enum Orientation { Vertical = 1 }
 
 	public class LinearLayout : ViewGroup
 	{
@@ -35,12 +35,7 @@ namespace Android.Widget
 		}
 	}
 
-	public enum LayoutRules
-	{
-		LeftOf = 0, RightOf = 1, Above = 2, Below = 3, AlignBaseline = 4, AlignLeft = 5, AlignTop = 6,
-		AlignRight = 7, AlignBottom = 8, AlignParentLeft = 9, AlignParentTop = 10, AlignParentRight = 11,
-		AlignParentBottom = 12, CenterInParent = 13, CenterHorizontal = 14, CenterVertical = 15
-	}
+	public enum LayoutRules { Below = 3, AlignParentLeft = 9 }
 
 	public class RelativeLayout : ViewGroup
 	{
