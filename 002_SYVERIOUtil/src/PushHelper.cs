@@ -80,7 +80,7 @@ namespace SYVERIO.Util
 
 				try {
 					RDClient.CurrentClient.RegisterDevice(parameters);
-					SavedDeviceToken = deviceToken;
+					SavedDeviceToken = deviceToken ?? savedDeviceToken;
 				} catch (Exception ex){
 					Log.Log.Error ("Error registering for Push Notifications",ex);
 					Unsubscribe();

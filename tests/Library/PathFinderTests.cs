@@ -24,8 +24,8 @@ public class PathFinderTests
 		// rows of the map: '#' is a wall
 		public Grid (params string[] map)
 		{
-			N = new Node[map.Length, map.Length];
-			for (int x = 0; x < map.Length; x++)
+			N = new Node[map [0].Length, map.Length];
+			for (int x = 0; x < map [0].Length; x++)
 				for (int y = 0; y < map.Length; y++)
 					N [x, y] = new Node { X = x, Y = y, IsValidPathPoint = map [y] [x] != '#' };
 		}
@@ -48,6 +48,11 @@ public class PathFinderTests
 		var f = new GridPathFinder (g) { HeuristicMethod = 2 };
 		g.N [1, 1].IsValidPathPoint = true;
 		Assert.Equal ("0,0 1,1 0,2", Trace (f.FindPath (g.N [0, 0], g.N [0, 2])));
+		g = new Grid ("...#...", "...#...", "...#...", ".......");
+		path = new GridPathFinder (g).FindPath (g.N [0, 0], g.N [6, 2]);
+		Assert.Equal (11, path.Count);
+		Assert.Contains (g.N [3, 3], path);
+		Assert.Same (g.N [6, 2], path [10]);
 	}
 
 	[Fact]

@@ -222,6 +222,9 @@ public class NetworkTests
 			Game.Devices.Remove (token);
 			PushHelper.RegisterDevice (token);
 			Assert.False (Game.Devices.ContainsKey (token));
+			PushHelper.RegisterDevice ();
+			Assert.Equal (parameters, Game.Devices [token]);
+			Assert.Equal (token, context.GetSharedPreferences ("SharedPreferences", FileCreationMode.Private).GetString ("deviceToken", null));
 			PushHelper.RegisterDevice (token + "-2");
 			Assert.True (Game.Devices.ContainsKey (token + "-2"));
 			PushHelper.UnregisterDevice (token + "-2");

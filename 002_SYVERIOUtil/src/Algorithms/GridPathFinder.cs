@@ -45,9 +45,9 @@ namespace SYVERIO.Util.Algorithms {
 			while (node != _endNode) {
 				
 				int startX = Math.Max(0, node.Y - 1);
-				int endX = Math.Min(_grid.ColCount - 1, node.Y + 1);
+				int endX = Math.Min(_grid.RowCount - 1, node.Y + 1);
 				int startY = Math.Max(0, node.X - 1);
-				int endY = Math.Min(_grid.RowCount - 1, node.X + 1);
+				int endY = Math.Min(_grid.ColCount - 1, node.X + 1);
 				
 				for (int i = startX; i <= endX; i++) {
 					for (int j = startY; j <= endY; j++) {
