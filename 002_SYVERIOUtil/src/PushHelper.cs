@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Json;
+using System.Net;
 using System.Text;
 using Android.Content;
 using SYVERIO.Util.IO;
@@ -191,14 +192,14 @@ namespace SYVERIO.Util
 			if(DeviceDetails.IsiOS)
 				deviceToken = deviceToken.Replace("<","").Replace(">","").Replace(" ","");
 			
-			sb.AppendFormat("&appname={0}", DeviceDetails.ApplicationName);
-			sb.AppendFormat("&appversion={0}", DeviceDetails.ApplicationVersion);
-			sb.AppendFormat("&deviceuid={0}", DeviceDetails.DeviceId);
-			sb.AppendFormat("&devicetoken={0}", deviceToken);
-			sb.AppendFormat("&devicename={0}", DeviceDetails.DeviceName);
-			sb.AppendFormat("&devicemodel={0}", DeviceDetails.DeviceModel);
+			sb.AppendFormat("&appname={0}", WebUtility.UrlEncode(DeviceDetails.ApplicationName));
+			sb.AppendFormat("&appversion={0}", WebUtility.UrlEncode(DeviceDetails.ApplicationVersion));
+			sb.AppendFormat("&deviceuid={0}", WebUtility.UrlEncode(DeviceDetails.DeviceId));
+			sb.AppendFormat("&devicetoken={0}", WebUtility.UrlEncode(deviceToken));
+			sb.AppendFormat("&devicename={0}", WebUtility.UrlEncode(DeviceDetails.DeviceName));
+			sb.AppendFormat("&devicemodel={0}", WebUtility.UrlEncode(DeviceDetails.DeviceModel));
 			
-			sb.AppendFormat("&deviceversion={0}", DeviceDetails.DeviceVersion);
+			sb.AppendFormat("&deviceversion={0}", WebUtility.UrlEncode(DeviceDetails.DeviceVersion));
 			sb.AppendFormat("&pushbadge={0}", PushBadge ? "enabled" : "disabled");
 			sb.AppendFormat("&pushalert={0}", PushAlert ? "enabled" : "disabled");
 			sb.AppendFormat("&pushsound={0}", PushSound ? "enabled" : "disabled");			

@@ -13,15 +13,17 @@ public class DataTests
 		var file = Path.Combine (Directory.CreateTempSubdirectory ().FullName, "t.db");
 		var db = DBHandler.Create (file);
 		db.InsertData ("CREATE TABLE t (id INTEGER, name TEXT)");
-		Assert.Equal (1, db.InsertData ("INSERT INTO t VALUES ({0}, '{1}')", 5, "five"));
+		Assert.Equal (1, db.InsertData ("INSERT INTO t VALUES ({0}, {1})", 5, "O'Brien"));
 		Assert.Equal (1, db.InsertData ("INSERT INTO t VALUES (6, 'six')"));
 		using (var r = db.GetReader ("SELECT id, name FROM t WHERE id > {0} ORDER BY id", 4)) {
 			Assert.True (r.Read ());
-			Assert.Equal ("five", r.GetString (1));
+			Assert.Equal ("O'Brien", r.GetString (1));
 			Assert.True (r.Read ());
 			Assert.Equal (6, r.GetInt32 (0));
 			Assert.False (r.Read ());
 		}
+		using (var r = db.GetReader ("SELECT id FROM t WHERE name = {0}", "O'Brien"))
+			Assert.True (r.Read () && r.GetInt32 (0) == 5);
 		Assert.Throws<NotSupportedException> (() => DBHandler.Create (DBType.MySQL, "x"));
 	}
 

@@ -18,6 +18,6 @@ public class JsonTests
 		Assert.Equal (new List<object> { "a", "b" }, d ["tags"]);
 		Assert.Equal ("true", ((Dictionary<string, object>)d ["inner"]) ["ok"]);
 		Assert.Equal ("7", ((Dictionary<string, object>)((List<object>)d ["rows"]) [0]) ["id"]);
-		Assert.Equal (new List<object> { "1", "x", "", new List<object> { "2" } }, Json.Parse ("[1,\"x\",\"\",[2]]"));
+		Assert.Equal (new List<object> { "1", "x", "", new List<object> { "2" }, null }, Json.Parse ("[1,\"x\",\"\",[2],null]"));
 	}
 }

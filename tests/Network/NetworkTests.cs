@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.Content;
@@ -33,7 +35,7 @@ public class NetworkTests
 		public readonly List<Response> Pushed = new List<Response> ();
 		public readonly ManualResetEventSlim PushArrived = new ManualResetEventSlim ();
 
-		public GameClient () : base ("127.0.0.1", Game.Port) { Start (); }
+		public GameClient (int port = 0) : base ("127.0.0.1", port == 0 ? Game.Port : port) { Start (); }
 
 		public override RDGameType GameType { get { return RDGameType.RobotKing; } }
 
@@ -42,6 +44,15 @@ public class NetworkTests
 			Pushed.Add (response);
 			PushArrived.Set ();
 		}
+	}
+
+	// A server of the test's own on a free port: serve answers its first connection.
+	static int Serve (Action<NetworkStream> serve)
+	{
+		var listener = new TcpListener (IPAddress.Loopback, 0);
+		listener.Start ();
+		Task.Run (() => { using (var c = listener.AcceptTcpClient ()) serve (c.GetStream ()); listener.Stop (); });
+		return ((IPEndPoint)listener.LocalEndpoint).Port;
 	}
 
 	static void WithDataDir (Action test)
@@ -87,6 +98,13 @@ public class NetworkTests
 			Assert.Equal ("old", File.ReadAllText (path));
 			Download.FromInternetToSDCard (context, url, "feeds", "feed.xml", true);
 			Assert.Contains ("<rss", File.ReadAllText (path));
+
+			int port = Serve (s => {
+				for (var r = new StreamReader (s); r.ReadLine () != "";) { }
+				s.Write (Encoding.ASCII.GetBytes ("HTTP/1.1 200 OK\r\nContent-Length: 100\r\n\r\n<rss"));
+			});
+			Assert.ThrowsAny<IOException> (() => Download.FromInternetToSDCard (context, "http://127.0.0.1:" + port + "/cut.xml", "feeds", "cut.xml"));
+			Assert.False (File.Exists (Path.Combine (Download.GetRootDir (context), "feeds", "cut.xml")));
 		});
 	}
 
@@ -112,7 +130,7 @@ public class NetworkTests
 	[Fact]
 	public void ClientRunsTheGameCommands ()
 	{
-		string bn = Nick (), an = Nick (), email = an + "@example.com";
+		string bn = Nick (), an = Nick (), email = an + "+tag@example.com", pw = "p&w";
 		var bob = new GameClient ();
 		int bobId = int.Parse (bob.LoginUser (bn + "@example.com", "pw", bn, "device-1") ["UserId"]);
 		var alice = new GameClient ();
@@ -120,13 +138,13 @@ public class NetworkTests
 		Assert.True (status.Online && status.Available && !status.UpdateRequired (status.CurrentVersion));
 		Assert.True (status.UpdateRequired (status.MinVersion - 1));
 		Assert.False (alice.CheckNickname (an).IsError);
-		var login = alice.LoginUser (email, "pw", an);
-		Assert.Equal (an, login ["Nickname"]);
+		var login = alice.LoginUser (email, pw, an);
+		Assert.Equal (new[] { an, email }, new[] { login ["Nickname"], login ["Email"] });
 		int aliceId = int.Parse (login ["UserId"]);
 		Assert.Equal (RDServerCommon.ERROR_AUTH_USERNAME_EXISTS, alice.CheckNickname (an).Error);
-		Assert.Equal (RDServerCommon.ERROR_AUTH_INVALID_PASSWORD, alice.LoginUser (email, "wrong").Error);
+		Assert.Equal (RDServerCommon.ERROR_AUTH_INVALID_PASSWORD, alice.LoginUser (email, "p").Error);
 		Assert.Equal (RDServerCommon.ERROR_AUTH_INVALID_PASSWORD, alice.AuthenticateUser (email, "wrong").Error);
-		Assert.Equal (aliceId.ToString (), alice.AuthenticateUser (email, "pw") ["UserId"]);
+		Assert.Equal (aliceId.ToString (), alice.AuthenticateUser (email, pw) ["UserId"]);
 		Assert.True (alice.SetUser (RDUser.FromSave (RDGameType.RobotKing, email, an, aliceId, null)));
 		Assert.Equal ("fb-" + an, alice.LinkFacebookAccount ("fb-" + an) ["FBID"]);
 		Assert.Equal (an, alice.GetUserFrom (null, "fb-" + an) ["Nickname"]);
@@ -152,12 +170,34 @@ public class NetworkTests
 		Assert.True (alice.MarkEndAsSeen (game.GameUid).Acknowledged);
 		Assert.Null (alice.GetGameList (false).GameList);
 		Assert.Equal (game.GameUid, alice.GetGameList (true).GameList [0].GameUid);
+		var at = new DateTime (2026, 12, 18, 21, 15, 30, 250, DateTimeKind.Utc);
+		var stream = new MemoryStream ();
+		new GameInfo { Created = at, LastAction = at }.Serialize (stream);
+		stream.Position = 0;
+		Assert.Equal (at, GameInfo.Deserialize (stream).LastAction);
 
 		Assert.True (alice.RegisterDevice ("task=register&devicetoken=t-" + an));
 		Assert.True (alice.UnregisterDevice ("t-" + an));
 		Assert.False (alice.UnregisterDevice ("t-" + an));
 		alice.Stop ();
+		Assert.True (RDClient.CanConnect && alice.IsConnected);
+		alice.Stop ();
 		bob.Stop ();
+
+		// A server that answers the status with an error, then cuts a response short.
+		var cut = new ManualResetEventSlim ();
+		var client = new GameClient (Serve (s => {
+			Request.Deserialize (s);
+			new Response (true).Serialize (s);
+			Request.Deserialize (s);
+			new Response (RDServerCommon.ERROR_INVALID_COMMAND).Serialize (s);
+			cut.Wait (5000);
+			s.Write (new byte[] { 0, 0, 1 });
+		}));
+		Assert.False (client.GetServerStatus ().Online);
+		cut.Set ();
+		for (int i = 0; i < 100 && client.IsConnected; i++) Thread.Sleep (50);
+		Assert.False (client.IsConnected);
 	}
 
 	[Fact]

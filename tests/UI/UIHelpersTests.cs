@@ -95,6 +95,9 @@ public class UIHelpersTests
 		touch (MotionEventActions.Up);
 		Assert.DoesNotContain ("tint=", phone.Screen ());
 		Assert.Equal (1, activity.Clicks);
+		touch (MotionEventActions.Down);
+		touch (MotionEventActions.Cancel);
+		Assert.DoesNotContain ("tint=", phone.Screen ());
 
 		Assert.DoesNotContain ("tint=", phone.Run ("tap Press"));
 		Assert.Equal (2, activity.Clicks);

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Mono.Data.Sqlite;
 using SYVERIO.Util.Log;
 using System.Data.SqlClient;
@@ -80,8 +81,6 @@ namespace SYVERIO.Util.Data {
                 if (_connectionString == null) {
                     switch (DBType) {
                         case DBType.SQLServer:
-                            _connectionString = @"Data Source=" + Database;
-                            break;
                         case DBType.MySQL:
                             _connectionString = (Server == null ? "" : ("Server=" + Server + ";")) + "Database=" + Database + ";" +
                                                  (User == null ? "" : ("User ID=" + User + ";")) +
@@ -131,11 +130,15 @@ namespace SYVERIO.Util.Data {
         //
         // Insert Data
         //
-        public int InsertData(string sql, params object[] args) {
-            return InsertData(string.Format(sql, args));
+        public int InsertData(string sql) {
+            return InsertData(sql, null);
         }
 
-        public int InsertData(string sql) {
+        // Each {n} in sql becomes the parameter @pn, bound to args[n].
+        public int InsertData(string sql, params object[] args) {
+            if (args != null) {
+                sql = string.Format(sql, ParameterNames(args));
+            }
             VerifyConnection();
 
             int rows = 0;
@@ -143,8 +146,7 @@ namespace SYVERIO.Util.Data {
             // first try
             try {
 
-                using (var command = _conn.CreateCommand()) {
-                    command.CommandText = sql;
+                using (var command = CreateCommand(sql, args)) {
                     rows = command.ExecuteNonQuery();
                     return rows;
                 }
@@ -159,8 +161,7 @@ namespace SYVERIO.Util.Data {
 
             // second attempt
             try {
-                using (var command = _conn.CreateCommand()) {
-                    command.CommandText = sql;
+                using (var command = CreateCommand(sql, args)) {
                     rows = command.ExecuteNonQuery();
                 }
             } catch (Exception y) {
@@ -178,15 +179,14 @@ namespace SYVERIO.Util.Data {
         //
         public IDataReader GetReader(string sql, params object[] args) {
             if (args != null) {
-                sql = string.Format(sql, args);
+                sql = string.Format(sql, ParameterNames(args));
             }
             VerifyConnection();
             IDataReader reader;
 
             // first try
             try {
-                using (var command = _conn.CreateCommand()) {
-                    command.CommandText = sql;
+                using (var command = CreateCommand(sql, args)) {
                     reader = command.ExecuteReader();
                     return reader;
                 }
@@ -199,8 +199,7 @@ namespace SYVERIO.Util.Data {
             VerifyConnection();
             // second try, if one more failure - break
             try {
-                using (var command = _conn.CreateCommand()) {
-                    command.CommandText = sql;
+                using (var command = CreateCommand(sql, args)) {
                     reader = command.ExecuteReader();
                     return reader;
                 }
@@ -211,6 +210,22 @@ namespace SYVERIO.Util.Data {
                 }
                 throw;
             }
+        }
+
+        private static object[] ParameterNames(object[] args) {
+            return Enumerable.Range(0, args.Length).Select(i => (object)("@p" + i)).ToArray();
+        }
+
+        private IDbCommand CreateCommand(string sql, object[] args) {
+            var command = _conn.CreateCommand();
+            command.CommandText = sql;
+            for (int i = 0; args != null && i < args.Length; i++) {
+                var parameter = command.CreateParameter();
+                parameter.ParameterName = "@p" + i;
+                parameter.Value = args[i] ?? DBNull.Value;
+                command.Parameters.Add(parameter);
+            }
+            return command;
         }
         #endregion
     }

@@ -44,7 +44,7 @@ namespace SYVERIO.Util.Data
                         if (arrayItem is JsonPrimitive)
                             jsonList.Add(ParseDefault((JsonPrimitive)arrayItem));
                         else
-                            jsonList.Add(Parse(arrayItem));
+                            jsonList.Add(arrayItem == null ? null : Parse(arrayItem));
                     }
 
                     return jsonList;

@@ -85,7 +85,7 @@ namespace SYVERIO.Util.IO
 			using (var httpCon = new URL (url).OpenConnection () as HttpURLConnection)
 			{
 				httpCon.RequestMethod = "GET";
-				httpCon.DoOutput = true;
+				httpCon.DoInput = true;
 				httpCon.Connect ();
 
 				if (!Directory.Exists (Path.GetDirectoryName (fullPath)))
@@ -98,7 +98,7 @@ namespace SYVERIO.Util.IO
 				int len1 = 0;
 
 				using (var _is = httpCon.InputStream)
-					using (var newFileFos = new Java.IO.FileOutputStream (fullPath))
+					using (var newFileFos = new Java.IO.FileOutputStream (fullPath + ".part"))
 				{
 					while ((len1 = _is.Read (buffer, 0, BUFFER_LEN)) > 0)
 					{
@@ -107,6 +107,8 @@ namespace SYVERIO.Util.IO
 					newFileFos.Flush ();
 					newFileFos.Close ();
 				}
+				// Only a complete download takes the file's name.
+				File.Move (fullPath + ".part", fullPath, true);
 			}
 
 			return fullPath;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using SYVERIO.Util.Log;
 using System.Net.Sockets;
 using System.Linq;
@@ -138,9 +139,9 @@ namespace SYVERIO.Util.Net
             w.Write(PlayerTurn);
             w.Write(WinnerId);
             w.Write(Forfeit);
-            w.Write(Created.ToString());
+            w.Write(Created.ToString("o", CultureInfo.InvariantCulture));
 			w.Write(BoardType);
-            w.Write(LastAction.ToString());
+            w.Write(LastAction.ToString("o", CultureInfo.InvariantCulture));
             w.Write(EndSeen);
             w.Write(CanDecline);
 			
@@ -163,9 +164,9 @@ namespace SYVERIO.Util.Net
             gi.PlayerTurn = r.ReadInt32();
             gi.WinnerId = r.ReadInt32();
             gi.Forfeit = r.ReadBoolean();
-            gi.Created = DateTime.Parse(r.ReadString());
+            gi.Created = DateTime.Parse(r.ReadString(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 			gi.BoardType = r.ReadInt32();
-            gi.LastAction = DateTime.Parse(r.ReadString());
+            gi.LastAction = DateTime.Parse(r.ReadString(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             gi.EndSeen = r.ReadBoolean();
             gi.CanDecline = r.ReadBoolean();
 			

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Collections.Generic;
@@ -33,7 +34,7 @@ namespace SYVERIO.Util.Net
 		
 		public static bool CanConnect {
 				get {
-				if ( CurrentClient == null &&
+				if ( CurrentClient != null && !CurrentClient.IsConnected &&
 				    Download.InternetAvailable ) 
 				{
 					CurrentClient.Connect ();
@@ -106,10 +107,10 @@ namespace SYVERIO.Util.Net
 		protected void Disconnect()
 		{
 			Log.Log.Verbose("Disconnecting");
-			lock (_sendLock) {
-				lock (_receiveLock) {
-					_stream.Close ();
-					_client.Close ();
+			lock (_receiveLock) {
+				lock (_sendLock) {
+					_stream?.Close ();
+					_client?.Close ();
 				}
 			}
 		}//Disconnect
@@ -140,7 +141,7 @@ namespace SYVERIO.Util.Net
 							}
 						}
 						
-					} catch (System.Net.Sockets.SocketException ex) {
+					} catch (Exception ex) when (ex is SocketException || ex is IOException || ex is ObjectDisposedException) {
 						Log.Log.Error ("Error reading from socket, connection terminated", ex);
 						Disconnect ();
 					} // try read
@@ -318,9 +319,9 @@ namespace SYVERIO.Util.Net
 			
 			ServerStatus status = new ServerStatus()
 			{
-				Online = response != null,
+				Online = response != null && !response.IsError,
 			};
-			if(response != null)
+			if(status.Online)
 			{
 				if(response.ContainsKey("Status"))
 					status.Status = response["Status"];
@@ -339,7 +340,7 @@ namespace SYVERIO.Util.Net
 			var r = new Request () { 
 				Command = "CAUTH"
 			};
-			r.Parameters = String.Format ("e={0}&p={1}&v={2}", email, password, 1);
+			r.Parameters = String.Format ("e={0}&p={1}&v={2}", WebUtility.UrlEncode(email), WebUtility.UrlEncode(password), 1);
             Send(r);
 			return Receive ();
 		}
@@ -349,9 +350,9 @@ namespace SYVERIO.Util.Net
 			var r = new Request () { 
 				Command = "CLOGIN"
 			};
-            r.Parameters = string.Format("g={0}&e={1}&p={2}", (int)GameType, email, password);
-            if (nickname != null) r.Parameters += "&u=" + nickname;
-            if (deviceuid != null) r.Parameters += "&duid=" + deviceuid;
+            r.Parameters = string.Format("g={0}&e={1}&p={2}", (int)GameType, WebUtility.UrlEncode(email), WebUtility.UrlEncode(password));
+            if (nickname != null) r.Parameters += "&u=" + WebUtility.UrlEncode(nickname);
+            if (deviceuid != null) r.Parameters += "&duid=" + WebUtility.UrlEncode(deviceuid);
             Send(r);
             return Receive();
 		}

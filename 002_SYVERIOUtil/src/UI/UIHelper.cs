@@ -1,6 +1,6 @@
 /*
  * Touch handler that darkens a view's background while it is pressed by multiplying it with grey,
- * removes the tint on release, and then passes the event on to the view.
+ * removes the tint on release or cancel, and then passes the event on to the view.
  */
 using System;
 using Android.Views;
@@ -22,7 +22,7 @@ namespace SYVERIO.Util.UI
 				Color c = new Color(150,150,150, 255);
 				view.Background.SetColorFilter(c, PorterDuff.Mode.Multiply);
 				view.Invalidate();
-			} else if(motionEvent.Action == MotionEventActions.Up) {
+			} else if(motionEvent.Action == MotionEventActions.Up || motionEvent.Action == MotionEventActions.Cancel) {
 				view.Background.ClearColorFilter();
 				view.Invalidate();
 			} 

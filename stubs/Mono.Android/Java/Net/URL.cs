@@ -1,4 +1,5 @@
 // Stand-in for Java's java.net.URL, URLConnection and HttpURLConnection: real HTTP through .NET's HttpClient.
+// As on Android, DoOutput turns a GET into a POST.
 using System.IO;
 using System.Net.Http;
 
@@ -15,6 +16,7 @@ namespace Java.Net
 
 	public abstract class URLConnection : Java.Lang.Object
 	{
+		public bool DoInput { get; set; } = true;
 		public bool DoOutput { get; set; }
 		public abstract void Connect ();
 		public abstract Stream InputStream { get; }
@@ -33,7 +35,7 @@ namespace Java.Net
 		public override void Connect ()
 		{
 			if (_response == null)
-				_response = Client.Send (new HttpRequestMessage (new HttpMethod (RequestMethod), _uri), HttpCompletionOption.ResponseHeadersRead);
+				_response = Client.Send (new HttpRequestMessage (new HttpMethod (DoOutput && RequestMethod == "GET" ? "POST" : RequestMethod), _uri), HttpCompletionOption.ResponseHeadersRead);
 		}
 
 		public override Stream InputStream {
