@@ -56,7 +56,12 @@ namespace com.nordatia.apps.njtrainschedule
 			// the network.
 			ThreadPool.QueueUserWorkItem(_ => {
 				
-				ProcessFeed (RAIL_FEED_URL);
+				try {
+					ProcessFeed (RAIL_FEED_URL);
+				} catch (Exception ex) {
+					Log.Error("Unable to retrieve alerts", ex);
+					RunOnUiThread(() => new SYVERIO.Util.UI.AlertDialog(this, "Error", "Unable to retrieve alerts from NJ Transit. Please try again later.", "Close").Show());
+				}
 				ld.Dismiss();
 			});
 		}
@@ -100,7 +105,7 @@ namespace com.nordatia.apps.njtrainschedule
 							// The fallback reads fixed offsets in a "Mmm dd, yyyy hh:mm:ss PM"
 							// layout: month at 0, day at 4, year at 8, hour at 13, minute at 16,
 							// seconds at 19, and the AM/PM letter at 22. For example, hour 01 with
-							// "P" becomes 13.
+							// "P" becomes 13, and hour 12 with "A" becomes 0.
 							year = int.Parse(publishDate.Substring(8, 4));
 							month = MONTHS.IndexOf(publishDate.Substring(0, 3).ToUpper()) + 1;
 							int day = int.Parse(publishDate.Substring(4, 2));
@@ -110,6 +115,8 @@ namespace com.nordatia.apps.njtrainschedule
 						
 							if (publishDate.Substring(22, 1).ToUpper() == "P" && hour < 12)
 								hour += 12;
+							else if (publishDate.Substring(22, 1).ToUpper() == "A" && hour == 12)
+								hour = 0;
 							result2 = new DateTime(year, month, day, hour, minute, seconds);
 						} catch (Exception)
 						{
@@ -162,7 +169,7 @@ namespace com.nordatia.apps.njtrainschedule
 						
 				foreach (Alert alert in _alerts)
 				{
-					Log.Debug("Adding {0}/{1} - {2}", alert.Title, alert.PublishDate, alert.Uri.ToString());
+					Log.Debug("Adding {0}/{1} - {2}", alert.Title, alert.PublishDate, alert.Uri);
 					mainLayout.AddView(new AlertItem(this, alert.Title, alert.ShortDescription, alert.Uri));
 					id++;
 				}

@@ -343,6 +343,7 @@ namespace com.nordatia.apps.njtrainschedule
 			catch(Exception x)
 			{
 				Log.Error("Unable to parse reply from server", x);
+				ShowDialog((int)DialogType.DIALOG_NO_RESULT);
 				return false;
 			}
 			
@@ -378,6 +379,7 @@ namespace com.nordatia.apps.njtrainschedule
 				if (startingRoute == null)
 				{
 					Log.Error("starting route is null for id " + journey.StartingRoute);
+					continue;
 				}
 				
 				Log.Verbose ("{0} line departing at {1}, arriving {2}", startingRoute.Name, journey.DepartureTime, journey.ArrivalTime);
@@ -399,6 +401,11 @@ namespace com.nordatia.apps.njtrainschedule
 					if (journey.IsTransfer)
 					{
 						Route transferRoute = Common.GetRouteFromId(journey.TransferRoute);
+					if (transferRoute == null)
+					{
+						Log.Error("transfer route is null for id " + journey.TransferRoute);
+						continue;
+					}
 						
 						string transferRouteName = transferRoute.Name;
 						if (Common.DisplayTrainNumber)

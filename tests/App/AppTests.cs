@@ -18,11 +18,15 @@ using Xunit;
 public class AppTests
 {
 	static readonly HttpServer Server;
+	// The server's data: a copy of the stub servers' own, so a test may change the feed.
+	static readonly string ServerData = Directory.CreateTempSubdirectory().FullName;
 	static readonly string Data = Path.Combine(Path.GetTempPath(), "njtrain-app-tests-" + Environment.ProcessId);
 
 	static AppTests()
 	{
-		Server = new HttpServer(0).Start();
+		foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
+			File.Copy(f, Path.Combine(ServerData, Path.GetFileName(f)));
+		Server = new HttpServer(0, ServerData).Start();
 		Environment.SetEnvironmentVariable("NJTRAIN_SERVER", "http://127.0.0.1:" + Server.Port);
 		Host.DataDir = Data;
 	}
@@ -145,6 +149,20 @@ public class AppTests
 		Assert.Contains("tp_from Button \"Trenton\"", s);
 		Assert.Contains("tp_to Button \"New York Penn Station\"", s);
 		Assert.Contains("tp_date_view TextView \"TODAY\"", Run(phone, "tap tp_reset_date"));
+
+		// A route the local database does not know: its journeys are left out.
+		phone.Dispose();
+		using (var db = new SQLite.SQLiteConnection(Common.LOCAL_DB))
+			db.Execute("DELETE FROM Route WHERE Id = 2");
+		using var again = Launch(keep: true);
+		Run(again, "tap Trip Planner", "tap tp_depart_by", "tap tp_time_view", "time 05:30");
+		foreach (var (from, to) in new[] { ("New York Penn Station", "Perth Amboy"), ("Perth Amboy", "Trenton") })
+		{
+			s = Run(again, Pick(from, to).Append("tap tp_search").ToArray());
+			Assert.Contains("results_end TextView \"" + to + "\"", s);
+			Assert.DoesNotContain("SearchResult", s);
+			Run(again, "back");
+		}
 	}
 
 	[Fact]
@@ -217,6 +235,17 @@ public class AppTests
 		s = Run(phone, "back", "network off", "tap Alerts");
 		Assert.Contains("Network connection is not available.", s);
 		Assert.DoesNotContain("AlertItem", s);
+
+		// An item without a link is still shown; a feed that can't be had gives the error dialog.
+		string feed = Path.Combine(ServerData, "RailAdvisories_feed.xml"), text = File.ReadAllText(feed);
+		File.WriteAllText(feed, text.Replace("<link>http://127.0.0.1/advisories/track-work</link>", ""));
+		Assert.Contains("AlertItem \"Weekend track work - ", Run(phone, "tap Close", "network on", "tap Alerts"));
+		File.Delete(feed);
+		s = Run(phone, "back", "tap Alerts");
+		File.WriteAllText(feed, text);
+		Assert.Contains("Unable to retrieve alerts from NJ Transit.", s);
+		Assert.DoesNotContain("AlertItem", s);
+		Assert.DoesNotContain("Retrieving Alerts", s);
 	}
 
 	[Fact]
