@@ -13,7 +13,7 @@ public class DataTests
 		var file = Path.Combine (Directory.CreateTempSubdirectory ().FullName, "t.db");
 		var db = DBHandler.Create (file);
 		db.InsertData ("CREATE TABLE t (id INTEGER, name TEXT)");
-		Assert.Equal (1, db.InsertData ("INSERT INTO t VALUES ({0}, {1})", 5, "O'Brien"));
+		Assert.Equal (1, db.InsertData ("INSERT INTO t VALUES ({0}, '{1}')", 5, "O'Brien"));
 		Assert.Equal (1, db.InsertData ("INSERT INTO t VALUES (6, 'six')"));
 		using (var r = db.GetReader ("SELECT id, name FROM t WHERE id > {0} ORDER BY id", 4)) {
 			Assert.True (r.Read ());

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 using SYVERIO.Util.Log;
 using System.Data.SqlClient;
@@ -134,10 +135,10 @@ namespace SYVERIO.Util.Data {
             return InsertData(sql, null);
         }
 
-        // Each {n} in sql becomes the parameter @pn, bound to args[n].
+        // Each {n} in sql, or '{n}' standing alone in quotes, becomes the parameter @pn, bound to args[n].
         public int InsertData(string sql, params object[] args) {
             if (args != null) {
-                sql = string.Format(sql, ParameterNames(args));
+                sql = string.Format(Regex.Replace(sql, @"'(\{\d+\})'", "$1"), ParameterNames(args));
             }
             VerifyConnection();
 
@@ -179,7 +180,7 @@ namespace SYVERIO.Util.Data {
         //
         public IDataReader GetReader(string sql, params object[] args) {
             if (args != null) {
-                sql = string.Format(sql, ParameterNames(args));
+                sql = string.Format(Regex.Replace(sql, @"'(\{\d+\})'", "$1"), ParameterNames(args));
             }
             VerifyConnection();
             IDataReader reader;
