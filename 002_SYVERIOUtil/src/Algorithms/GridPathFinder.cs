@@ -44,13 +44,13 @@ namespace SYVERIO.Util.Algorithms {
 			IAStarPoint node = _startNode;
 			while (node != _endNode) {
 				
-				int startX = Math.Max(0, node.Y - 1);
-				int endX = Math.Min(_grid.RowCount - 1, node.Y + 1);
-				int startY = Math.Max(0, node.X - 1);
-				int endY = Math.Min(_grid.ColCount - 1, node.X + 1);
+				int startY = Math.Max(0, node.Y - 1);
+				int endY = Math.Min(_grid.RowCount - 1, node.Y + 1);
+				int startX = Math.Max(0, node.X - 1);
+				int endX = Math.Min(_grid.ColCount - 1, node.X + 1);
 				
-				for (int i = startX; i <= endX; i++) {
-					for (int j = startY; j <= endY; j++) {
+				for (int i = startY; i <= endY; i++) {
+					for (int j = startX; j <= endX; j++) {
 						IAStarPoint test = _grid.GetNode(j, i);
 						if (test == node ||
                             !test.IsValidPathPoint ||
