@@ -50,7 +50,7 @@ namespace com.nordatia.apps.njtrainschedule
 
 		public static string StationTo;
 
-		public static int ResultsFontSize = 13;
+		public static int ResultsFontSize = ResultsFontSizeDefault;
 
 		public static int MaxResultsDisplay = 15;
 
@@ -202,8 +202,8 @@ namespace com.nordatia.apps.njtrainschedule
 				{ 
 					Id = (int) stop["Id"], 
 					Name = (string) stop["Name"], 
-					Latitude = (float) (float) stop["Latitude"],
-					Longitude = (float) (float) stop["Longitude"],
+					Latitude = (float) stop["Latitude"],
+					Longitude = (float) stop["Longitude"],
 					ZoneId = (int) stop["ZoneId"]
 				});
 			}

@@ -111,29 +111,29 @@ namespace com.nordatia.apps.njtrainschedule
 			_timeView.Click += HandleTimeViewClick;
 			
 			// Hook up From Station Button
-			Button stationFrom = (Button)_tripPlanner.FindViewById<Button>(Resource.Id.tp_from);
+			Button stationFrom = _tripPlanner.FindViewById<Button>(Resource.Id.tp_from);
 			stationFrom.Text = Common.StationFrom;
 			stationFrom.Click += FromStationClick;
 			
 			// Hook up To Station Button
-			Button stationTo = (Button)_tripPlanner.FindViewById<Button>(Resource.Id.tp_to);
+			Button stationTo = _tripPlanner.FindViewById<Button>(Resource.Id.tp_to);
 			stationTo.Text = Common.StationTo;
 			stationTo.Click += ToStationClick;
 			
 			// Hook up Search Button
-			Button search = (Button)_tripPlanner.FindViewById<Button>(Resource.Id.tp_search);
+			Button search = _tripPlanner.FindViewById<Button>(Resource.Id.tp_search);
 			search.Click += SearchClick;
 			
 			// Hook up close search result button
-			Button searchResultsClose = (Button)_searchResults.FindViewById<Button>(Resource.Id.results_close);
+			Button searchResultsClose = _searchResults.FindViewById<Button>(Resource.Id.results_close);
 			searchResultsClose.Click += SearchCloseClick;
 			
 			// Hook up Reverse Button
-			Button reverse = (Button)_tripPlanner.FindViewById<Button>(Resource.Id.tp_reverse);
+			Button reverse = _tripPlanner.FindViewById<Button>(Resource.Id.tp_reverse);
 			reverse.Click += ReverseClick;
 			
 			// Hook up Reset Date Button
-			Button reset = (Button)_tripPlanner.FindViewById<Button>(Resource.Id.tp_reset_date);
+			Button reset = _tripPlanner.FindViewById<Button>(Resource.Id.tp_reset_date);
 			reset.Click += delegate(object sender, EventArgs e) 
 			{
 				_date = DateTime.Now;
@@ -141,7 +141,7 @@ namespace com.nordatia.apps.njtrainschedule
 			};
 			
 			// Find button
-			ImageView find = (ImageView)_tripPlanner.FindViewById<ImageView>(Resource.Id.tp_find);
+			ImageView find = _tripPlanner.FindViewById<ImageView>(Resource.Id.tp_find);
 			find.Click += delegate(object sender, EventArgs e) 
 			{
 				RunOnUiThread(delegate() { 
@@ -153,7 +153,7 @@ namespace com.nordatia.apps.njtrainschedule
 			};
 			
 			// Maps button
-			ImageView maps = (ImageView)_tripPlanner.FindViewById<ImageView>(Resource.Id.tp_maps);
+			ImageView maps = _tripPlanner.FindViewById<ImageView>(Resource.Id.tp_maps);
 			maps.Click += delegate(object sender, EventArgs e) 
 			{
 				RunOnUiThread(delegate() { 
@@ -401,11 +401,11 @@ namespace com.nordatia.apps.njtrainschedule
 					if (journey.IsTransfer)
 					{
 						Route transferRoute = Common.GetRouteFromId(journey.TransferRoute);
-					if (transferRoute == null)
-					{
-						Log.Error("transfer route is null for id " + journey.TransferRoute);
-						continue;
-					}
+						if (transferRoute == null)
+						{
+							Log.Error("transfer route is null for id " + journey.TransferRoute);
+							continue;
+						}
 						
 						string transferRouteName = transferRoute.Name;
 						if (Common.DisplayTrainNumber)
@@ -571,8 +571,8 @@ namespace com.nordatia.apps.njtrainschedule
 			// Order by closest Stop
 			Stop closestStop = Common.Stops.Where(s => !s.Name.Contains("HBLR")).OrderBy(s =>
 			                                        {
-				double dLongitude = ((Stop)s).Longitude - _longitude;
-				double dLatitude = ((Stop)s).Latitude - _latitude;
+				double dLongitude = s.Longitude - _longitude;
+				double dLatitude = s.Latitude - _latitude;
 				return ((dLongitude * dLongitude) + (dLatitude * dLatitude));
 			}).First();
 			
@@ -582,7 +582,7 @@ namespace com.nordatia.apps.njtrainschedule
 				Toast message = Toast.MakeText(this, "Departing station set to " + Common.StationFrom + ".", ToastLength.Short);
 				message.Show();
 				
-				Button stationFrom = (Button)_tripPlanner.FindViewById<Button>(Resource.Id.tp_from);
+				Button stationFrom = _tripPlanner.FindViewById<Button>(Resource.Id.tp_from);
 				stationFrom.Text = Common.StationFrom;
 				
 				Common.SavePreferences();
@@ -737,8 +737,8 @@ namespace com.nordatia.apps.njtrainschedule
 		
 		private void ReverseClick(object sender, EventArgs e)
 		{
-			Button stationFrom = (Button)_tripPlanner.FindViewById<Button>(Resource.Id.tp_from);
-			Button stationTo = (Button)_tripPlanner.FindViewById<Button>(Resource.Id.tp_to);
+			Button stationFrom = _tripPlanner.FindViewById<Button>(Resource.Id.tp_from);
+			Button stationTo = _tripPlanner.FindViewById<Button>(Resource.Id.tp_to);
 			
 			Common.StationFrom = stationTo.Text;
 			Common.StationTo = stationFrom.Text;

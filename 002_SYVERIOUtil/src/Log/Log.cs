@@ -39,7 +39,7 @@ namespace SYVERIO.Util.Log
 
 		private static bool ShouldLog(LogLevel level)
 		{
-			return (int)LogLevel >= (int)level;
+			return LogLevel >= level;
 		}
 		
 		public static void Verbose(String format, params Object[] args) 

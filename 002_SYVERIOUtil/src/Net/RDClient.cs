@@ -163,7 +163,7 @@ namespace SYVERIO.Util.Net
 					r = _pushResponses.Dequeue ();
 				}
 				if (r != null) {
-					if (r.IsError && r.Error == "100") {
+					if (r.IsError && r.Error == RDServerCommon.ERROR_CONN) {
 						Disconnect ();
 					}
 					
@@ -208,7 +208,7 @@ namespace SYVERIO.Util.Net
 		protected Response Receive()
 		{
 			if (!VerifyConnection ())
-				return new Response() { Error = "100" };
+				return new Response() { Error = RDServerCommon.ERROR_CONN };
 			
 			if (_responses.Count == 0) {
 				_responseReceived.WaitOne (TCP_TIMEOUT_MILLISECONDS);
@@ -224,7 +224,7 @@ namespace SYVERIO.Util.Net
 			}
 			
 			Log.Log.Verbose ("RDClient::Receive() timeout");
-			return new Response() { Error = "101" };
+			return new Response() { Error = RDServerCommon.ERROR_TIMEOUT };
 		}//Receive
 		
 		protected void Send(Request data)
@@ -250,8 +250,7 @@ namespace SYVERIO.Util.Net
 		{
 			var r = new Request ();
 			r.Command = "AUTH";
-            PushProvider pushProvider = PushProvider.Google;
-            r.Parameters = string.Format("GameType={0}&PushProvider={1}", GameType.ToString(), (int)pushProvider);
+            r.Parameters = string.Format("GameType={0}&PushProvider={1}", GameType.ToString(), (int)PushProvider.Google);
 			Send (r);
 			return !Receive ().IsError;
 		}
