@@ -1,5 +1,5 @@
-// A1–A10: the app on the device stand-in (StandIn.Phone), started from HomeScreen and driven as a user would, against
-// the stub servers started in-process (NJTRAIN_SERVER points at them); L13: DeviceDetails reading the app's manifest.
+// The app on the device stand-in (StandIn.Phone), started from HomeScreen and driven as a user would, against
+// the stub servers started in-process (NJTRAIN_SERVER points at them), and DeviceDetails reading the app's manifest.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -86,7 +86,7 @@ public class AppTests
 	}
 
 	[Fact]
-	public async Task A1_StartShowsHomeAndDownloadsStationsUsedOffline()
+	public async Task StartShowsHomeAndDownloadsStationsUsedOffline()
 	{
 		using (var phone = Launch())
 		{
@@ -112,7 +112,7 @@ public class AppTests
 	}
 
 	[Fact]
-	public void L13_DeviceDetailsReadsTheManifest()
+	public void DeviceDetailsReadsTheManifest()
 	{
 		using var phone = Launch();
 		Assert.Equal("NJ Train Schedule", DeviceDetails.ApplicationName);
@@ -120,7 +120,7 @@ public class AppTests
 	}
 
 	[Fact]
-	public void A2_PlanTrip_TransferAndDirect_DepartAndArriveBy_CloseBackReverseReset()
+	public void PlanTrip_TransferAndDirect_DepartAndArriveBy_CloseBackReverseReset()
 	{
 		using var phone = Launch();
 		Run(phone, "tap Trip Planner");
@@ -166,7 +166,7 @@ public class AppTests
 	}
 
 	[Fact]
-	public void A3_InvalidSearchAndOfflineSearchShowDialogs()
+	public void InvalidSearchAndOfflineSearchShowDialogs()
 	{
 		using var phone = Launch();
 		Run(phone, "tap Trip Planner", "tap tp_from", "pick station_list Rahway");
@@ -181,7 +181,7 @@ public class AppTests
 	}
 
 	[Fact]
-	public void A4_NearestNonLightRailStation_FromFixAtStartOrFindIcon_GpsOffAndNoFix()
+	public void NearestNonLightRailStation_FromFixAtStartOrFindIcon_GpsOffAndNoFix()
 	{
 		using var phone = Launch();
 		// At Hoboken HBLR's own coordinates: the nearest stop that is not light rail is New York Penn Station.
@@ -205,7 +205,7 @@ public class AppTests
 	}
 
 	[Fact]
-	public void A5_NavigateToStation_UnsetStationOpensNothing_CloseCloses()
+	public void NavigateToStation_UnsetStationOpensNothing_CloseCloses()
 	{
 		using var phone = Launch();
 		Run(phone, "tap Trip Planner", "tap tp_to", "pick station_list Secaucus Junction");
@@ -222,7 +222,7 @@ public class AppTests
 	}
 
 	[Fact]
-	public void A6_AlertsMergedByTitleNewestFirst_TapOpensLink_OfflineError()
+	public void AlertsMergedByTitleNewestFirst_TapOpensLink_OfflineError()
 	{
 		using var phone = Launch();
 		string s = Run(phone, "tap Alerts");
@@ -249,7 +249,7 @@ public class AppTests
 	}
 
 	[Fact]
-	public void A7_SettingsSavedAndUsedByNextSearch()
+	public void SettingsSavedAndUsedByNextSearch()
 	{
 		using var phone = Launch();
 		string s = Run(phone, "tap Settings");
@@ -267,7 +267,7 @@ public class AppTests
 	}
 
 	[Fact]
-	public void A8_AboutOpensMailChooserFacebookTwitterAndCloses()
+	public void AboutOpensMailChooserFacebookTwitterAndCloses()
 	{
 		using var phone = Launch();
 		Assert.Contains("EmailAddress TextView \"contact@trainapp.example\"", Run(phone, "tap About"));
@@ -282,7 +282,7 @@ public class AppTests
 	}
 
 	[Fact]
-	public void A9_RestartKeepsStationsArriveByAndSettings()
+	public void RestartKeepsStationsArriveByAndSettings()
 	{
 		using (var phone = Launch())
 		{
@@ -303,7 +303,7 @@ public class AppTests
 	}
 
 	[Fact]
-	public void A10_TripPlannerLoadsBannerAd()
+	public void TripPlannerLoadsBannerAd()
 	{
 		using var phone = Launch();
 		Assert.DoesNotContain(phone.Output, l => l.StartsWith("ad:"));

@@ -13,7 +13,7 @@ public class LogTests
 		Console.SetOut (o);
 		Console.SetError (e);
 		try {
-			Log.AppName = "L1";
+			Log.AppName = "App";
 			Log.Add (new FileLogger (file));
 			Log.Add (ConsoleLogger.Default);
 			Log.Add (AndroidLogger.Default);
@@ -33,14 +33,14 @@ public class LogTests
 			text = r.ReadToEnd ();
 		foreach (var output in new[] { text, o.ToString () }) {
 			Assert.DoesNotContain ("hidden", output);
-			Assert.Matches (@"I/\s*L1 \(\s*\d+\): shown 2", output);
-			Assert.Matches (@"E/\s*L1 \(\s*\d+\): bad", output);
+			Assert.Matches (@"I/\s*App \(\s*\d+\): shown 2", output);
+			Assert.Matches (@"E/\s*App \(\s*\d+\): bad", output);
 			Assert.Contains ("System.InvalidOperationException: boom", output);
-			Assert.Contains ("V/      L1", output);
+			Assert.Contains ("V/     App", output);
 		}
-		Assert.Contains ("I/L1: shown 2", e.ToString ());
-		Assert.Contains ("E/L1: System.InvalidOperationException: boom", e.ToString ());
-		Assert.Contains ("V/L1: chatty", e.ToString ());
+		Assert.Contains ("I/App: shown 2", e.ToString ());
+		Assert.Contains ("E/App: System.InvalidOperationException: boom", e.ToString ());
+		Assert.Contains ("V/App: chatty", e.ToString ());
 		Assert.DoesNotContain ("hidden", e.ToString ());
 	}
 }

@@ -1,4 +1,4 @@
-// The library's network jobs (L5-L9) against the stub servers (stubs/Servers), started in-process on free ports.
+// The library's network jobs against the stub servers (stubs/Servers), started in-process on free ports.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// L14: the library's UI helpers on the device stand-in (StandIn.Phone), driven as a user would.
+// The library's UI helpers on the device stand-in (StandIn.Phone), driven as a user would.
 using System;
 using System.Collections.Generic;
 using System.Threading;
