@@ -137,9 +137,7 @@ namespace SYVERIO.Util.Data {
 
         // Each {n} in sql, or '{n}' standing alone in quotes, becomes the parameter @pn, bound to args[n].
         public int InsertData(string sql, params object[] args) {
-            if (args != null) {
-                sql = string.Format(Regex.Replace(sql, @"'(\{\d+\})'", "$1"), ParameterNames(args));
-            }
+            sql = ParameterizedSql(sql, args);
             VerifyConnection();
 
             int rows = 0;
@@ -179,9 +177,7 @@ namespace SYVERIO.Util.Data {
         // Fetch Data
         //
         public IDataReader GetReader(string sql, params object[] args) {
-            if (args != null) {
-                sql = string.Format(Regex.Replace(sql, @"'(\{\d+\})'", "$1"), ParameterNames(args));
-            }
+            sql = ParameterizedSql(sql, args);
             VerifyConnection();
             IDataReader reader;
 
@@ -213,8 +209,11 @@ namespace SYVERIO.Util.Data {
             }
         }
 
-        private static object[] ParameterNames(object[] args) {
-            return Enumerable.Range(0, args.Length).Select(i => (object)("@p" + i)).ToArray();
+        private static string ParameterizedSql(string sql, object[] args) {
+            if (args == null) {
+                return sql;
+            }
+            return string.Format(Regex.Replace(sql, @"'(\{\d+\})'", "$1"), Enumerable.Range(0, args.Length).Select(i => (object)("@p" + i)).ToArray());
         }
 
         private IDbCommand CreateCommand(string sql, object[] args) {
